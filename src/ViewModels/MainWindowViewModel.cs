@@ -918,7 +918,7 @@ public class MainWindowViewModel : ViewModelBase
         if (Application.Current?.ApplicationLifetime is ClassicDesktopStyleApplicationLifetime && (Application.Current?.ApplicationLifetime as ClassicDesktopStyleApplicationLifetime)!.MainWindow is Views.MainWindow)
         {
             var win = (Application.Current?.ApplicationLifetime as ClassicDesktopStyleApplicationLifetime)!.MainWindow;
-            var msgBox = MessageBoxManager.GetMessageBoxStandard("Error", message, ButtonEnum.Ok, MsBox.Avalonia.Enums.Icon.Error, WindowStartupLocation.CenterScreen);
+            var msgBox = MessageBoxManager.GetMessageBoxStandard("Error", message, ButtonEnum.Ok, MsBox.Avalonia.Enums.Icon.Error, windowStartupLocation: WindowStartupLocation.CenterScreen);
 
             await msgBox.ShowAsPopupAsync(win!);
         }
