@@ -31,13 +31,11 @@ public class MeterTests
     }
 
     [AvaloniaFact]
-    public void ChoosingThePortNamesTheMeterAndDownloadReadsItsMemory()
+    public void TheChosenPortNamesTheMeterAndDownloadReadsItsMemory()
     {
+        // The port list holds the stand-in's port alone, and the window chooses it at start.
         var (window, vm) = User.OpenMainWindow();
-        var comboBox = window.GetLogicalDescendants().OfType<ComboBox>().Single();
-        comboBox.SelectedIndex = -1;
-        WaitUntil(() => vm.DeviceName == "NO DEVICE");
-        comboBox.SelectedIndex = vm.ComPorts.IndexOf("/dev/ttyUSB0");
+        Assert.Equal("/dev/ttyUSB0", window.GetLogicalDescendants().OfType<ComboBox>().Single().SelectedItem);
         WaitUntil(() => vm.DeviceName != "NO DEVICE");
         Assert.Equal("POWER METER STAND-IN", vm.DeviceName);
         Assert.True(vm.DownloadDataEnabled);

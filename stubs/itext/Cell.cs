@@ -46,7 +46,7 @@ public class Cell
 
     internal iTextSharp.text.pdf.PdfPCell ToPdf(PdfFont font)
     {
-        var cell = new iTextSharp.text.pdf.PdfPCell { Rowspan = _rowspan, Colspan = _colspan };
+        var cell = new iTextSharp.text.pdf.PdfPCell { Rowspan = _rowspan, Colspan = _colspan, PaddingBottom = 5 };
         foreach (var paragraph in _paragraphs)
         {
             cell.AddElement(paragraph.ToPdf(_font ?? font));

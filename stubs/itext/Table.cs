@@ -36,7 +36,7 @@ public class Table
 
     internal iTextSharp.text.pdf.PdfPTable ToPdf(PdfFont font)
     {
-        var table = new iTextSharp.text.pdf.PdfPTable(_columns);
+        var table = new iTextSharp.text.pdf.PdfPTable(_columns) { SpacingBefore = 4, SpacingAfter = 4 };
         if (_width.HasValue)
         {
             table.TotalWidth = _width.Value;
