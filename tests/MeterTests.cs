@@ -12,7 +12,7 @@ namespace SmartProtocol5.Tests;
 
 /// <summary>
 /// Run under stubs/meter/run with stubs/meter/memory-old.txt, whose readings carry the older
-/// meter's extra field after the value.
+/// meter's extra field after the value and which begin with a line of column names.
 /// </summary>
 public class MeterTests
 {

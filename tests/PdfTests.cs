@@ -22,7 +22,7 @@ public class PdfTests
         vm.SortedDataBack.Add(new Measurement { Cable = 1, Fiber = 1, Wavelength = 1310, Value = -2.43 });
         vm.SortedDataForward.Add(new Measurement { Cable = 1, Fiber = 2, Wavelength = 1310, Value = -2.44 });
         vm.SortedDataBack.Add(Measurement.Empty());
-        var path = Path.Combine(Path.GetTempPath(), $"report-{Guid.NewGuid()}.pdf");
+        var path = Path.Combine(Path.GetTempPath(), $"route report {Guid.NewGuid()}.pdf");
 
         var saving = vm.SavePdfReportCommand(null!);
         User.ChooseFile(window, path);

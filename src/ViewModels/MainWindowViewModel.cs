@@ -128,9 +128,9 @@ public class MainWindowViewModel : ViewModelBase
             _forwardSelected = value;
             if (_forwardSelected > -1 && _lastForwardSelected != _forwardSelected) 
             {
-                _lastForwardSelected = _forwardSelected;
                 BackSelected = -1;
             }
+            _lastForwardSelected = _forwardSelected;
             OnPropertyChanged(nameof(ForwardSelected));
         }
     }
@@ -149,9 +149,9 @@ public class MainWindowViewModel : ViewModelBase
             _backSelected = value;
             if (_backSelected > -1 && _lastBackSelected != _backSelected)
             {
-                _lastBackSelected = _backSelected;
                 ForwardSelected = -1;
             }
+            _lastBackSelected = _backSelected;
             OnPropertyChanged(nameof(BackSelected));
         }
     }
@@ -747,7 +747,7 @@ public class MainWindowViewModel : ViewModelBase
                 var reportCreator = new PdfCreator(toSave);
                 // The file's local path is passed, so this works only for pickers that return
                 // file-system locations.
-                reportCreator.CreatePdfReport(file.Path.AbsolutePath);
+                reportCreator.CreatePdfReport(file.Path.LocalPath);
             }
         }
     }
@@ -811,8 +811,8 @@ public class MainWindowViewModel : ViewModelBase
 
     /// <summary>
     /// Sends "u" and reads lines until the 2 s read timeout. The timeout is the only end-of-data
-    /// signal, so each download takes at least 2 s after the last line. Open and write errors are
-    /// not caught here and reach the caller.
+    /// signal, so each download takes at least 2 s after the last line. When the port cannot be
+    /// opened or written, or a read fails, downloading is enabled again.
     /// </summary>
     private void DownloadData() 
     {
@@ -825,8 +825,19 @@ public class MainWindowViewModel : ViewModelBase
             // Turned off before the read so the download cannot start twice; FetchData_Callback
             // turns it back on.
             DownloadDataEnabled = false;
-            sp.Open();
-            sp.WriteLine("u");
+            try
+            {
+                sp.Open();
+                sp.WriteLine("u");
+            }
+            catch (Exception e)
+            {
+                Trace.TraceError(e.Message);
+                if (sp.IsOpen)
+                    sp.Close();
+                FetchData_Callback(null);
+                return;
+            }
             
             Thread t = new Thread(() =>
             {
@@ -839,7 +850,7 @@ public class MainWindowViewModel : ViewModelBase
                     {
                         rawData.Add(sp.ReadLine());
                     }
-                    catch (TimeoutException ex)
+                    catch (Exception ex)
                     {
                         Logger.TryGet(LogEventLevel.Warning, "FetchData")?.Log(this, ex.Message);
                         fetching = false;
@@ -851,19 +862,26 @@ public class MainWindowViewModel : ViewModelBase
                     if (l != null && !l.Equals(""))
                     {
                         // Fields may be separated by tabs or spaces. Lines with fewer than four
-                        // fields are skipped. Fields 0 to 2 are cable, fiber and wavelength. The
-                        // value is the last field, or the one before it when IsOldDeviceChecked is
-                        // set.
+                        // fields, or whose fields do not parse, are skipped. Fields 0 to 2 are
+                        // cable, fiber and wavelength. The value is the last field, or the one
+                        // before it when IsOldDeviceChecked is set.
                         string[] split = l.Split(new char[] { '\t', ' ' }, StringSplitOptions.RemoveEmptyEntries);
                         if (split.Length >= 4)
                         {
-                            list.Add(new Measurement
+                            try
                             {
-                                Cable = Int32.Parse(split[0], System.Globalization.NumberStyles.Any),
-                                Fiber = Int32.Parse(split[1], System.Globalization.NumberStyles.Any),
-                                Wavelength = Int32.Parse(split[2], System.Globalization.NumberStyles.Any),
-                                Value = ConvertPMFloatFormat(IsOldDeviceChecked ? split[split.Length - 2] : split.Last())
-                            });
+                                list.Add(new Measurement
+                                {
+                                    Cable = Int32.Parse(split[0], System.Globalization.NumberStyles.Any),
+                                    Fiber = Int32.Parse(split[1], System.Globalization.NumberStyles.Any),
+                                    Wavelength = Int32.Parse(split[2], System.Globalization.NumberStyles.Any),
+                                    Value = ConvertPMFloatFormat(IsOldDeviceChecked ? split[split.Length - 2] : split.Last())
+                                });
+                            }
+                            catch (Exception ex)
+                            {
+                                Logger.TryGet(LogEventLevel.Warning, "FetchData")?.Log(this, ex.Message);
+                            }
                         }
                     }
                 }
