@@ -62,7 +62,7 @@ namespace SmartProtocol5.Utils
                 document.Add(reportTable);
 
                 // Trace information
-                document.Add(new Paragraph($"Trace information:"));
+                document.Add(new Paragraph("Trace information:"));
 
                 Table traceTable = new Table(2);
                 traceTable.SetWidth(document.GetPageEffectiveArea(document.GetPdfDocument().GetDefaultPageSize()).GetWidth());

@@ -933,12 +933,11 @@ public class MainWindowViewModel : ViewModelBase
     /// </summary>
     private async Task ShowMessageBox(string message) 
     {
-        if (Application.Current?.ApplicationLifetime is ClassicDesktopStyleApplicationLifetime && (Application.Current?.ApplicationLifetime as ClassicDesktopStyleApplicationLifetime)!.MainWindow is Views.MainWindow)
+        if (Application.Current?.ApplicationLifetime is ClassicDesktopStyleApplicationLifetime { MainWindow: Views.MainWindow win })
         {
-            var win = (Application.Current?.ApplicationLifetime as ClassicDesktopStyleApplicationLifetime)!.MainWindow;
-            var msgBox = MessageBoxManager.GetMessageBoxStandard("Error", message, ButtonEnum.Ok, MsBox.Avalonia.Enums.Icon.Error, windowStartupLocation: WindowStartupLocation.CenterScreen);
+            var msgBox = MessageBoxManager.GetMessageBoxStandard("Error", message, ButtonEnum.Ok, Icon.Error, windowStartupLocation: WindowStartupLocation.CenterScreen);
 
-            await msgBox.ShowAsPopupAsync(win!);
+            await msgBox.ShowAsPopupAsync(win);
         }
     }
 }

@@ -14,10 +14,7 @@ namespace SmartProtocol5.Views
             // MainWindowViewModel is set as DataContext.
             ComPortComboBox.SelectionChanged += (s, e) =>
             {
-                if (this.DataContext != null)
-                {
-                    (this.DataContext as MainWindowViewModel)?.CheckSerialPortCommand();
-                }
+                (DataContext as MainWindowViewModel)?.CheckSerialPortCommand();
             };
         }
     }
