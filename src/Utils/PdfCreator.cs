@@ -17,12 +17,12 @@ namespace SmartProtocol5.Utils
         public MeasurementDataAggregate ReportData { get; private set; }
         public List<string> Validation { get; private set; }
 
-        public PdfCreator(MeasurementDataAggregate r)
+        public PdfCreator(MeasurementDataAggregate reportData)
         {
-            ReportData = r;
+            ReportData = reportData;
             // Verdicts are computed once here. A report made later still shows the results
             // validated at construction.
-            Validation = ResultValidator.ValidateMeasurementResults(r);
+            Validation = ResultValidator.ValidateMeasurementResults(reportData);
         }
 
         public void CreatePdfReport(string filePath)
@@ -155,7 +155,7 @@ namespace SmartProtocol5.Utils
                 // Zip stops at the shortest of the three sequences, so with 4 forward readings, 3
                 // backward and 4 verdicts only 3 rows are printed. Verdicts are paired by
                 // position, so Validation must follow the same order as the sorted readings.
-                foreach (var (dataF, dataB, context) in ReportData.SortedDataForward.Zip(ReportData.SortedDataBack, (a, b) => (a, b)).Zip(Validation, (a, b) => (a.a, a.b, b)))
+                foreach (var (dataF, dataB, verdict) in ReportData.SortedDataForward.Zip(ReportData.SortedDataBack, (a, b) => (a, b)).Zip(Validation, (a, b) => (a.a, a.b, b)))
                 {
                     // Row numbers start at 1 because of the pre-increment.
                     resultTable.AddCell(new Cell(1, 1).Add(new Paragraph((++i).ToString())));
@@ -169,7 +169,7 @@ namespace SmartProtocol5.Utils
 
                     // Only the exact string "PASS" gets the green background; any other verdict
                     // text, including a different case, is shaded red.
-                    resultTable.AddCell(new Cell(1, 1).Add(new Paragraph(context)).SetBackgroundColor(context == "PASS" ? WebColors.GetRGBColor("#F0FFF0") : WebColors.GetRGBColor("#FFE0E0")).SetFont(PdfFontFactory.CreateFont(StandardFonts.HELVETICA_BOLD)));
+                    resultTable.AddCell(new Cell(1, 1).Add(new Paragraph(verdict)).SetBackgroundColor(verdict == "PASS" ? WebColors.GetRGBColor("#F0FFF0") : WebColors.GetRGBColor("#FFE0E0")).SetFont(PdfFontFactory.CreateFont(StandardFonts.HELVETICA_BOLD)));
                 }
                 document.Add(resultTable);
 

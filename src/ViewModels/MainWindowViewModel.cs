@@ -392,27 +392,27 @@ public class MainWindowViewModel : ViewModelBase
     {
         if (UnsortedSelected > -1) 
         {
-            int newSelectedItem = -1;
+            int selectedPair = -1;
             // Forward is checked last so it wins, though the selection setters normally leave only
             // one of the two set.
             if (BackSelected > -1)
             {
-                newSelectedItem = BackSelected;
+                selectedPair = BackSelected;
             }
             if (ForwardSelected > -1)
             {
-                newSelectedItem = ForwardSelected;
+                selectedPair = ForwardSelected;
             }
-            if(newSelectedItem > -1)
+            if(selectedPair > -1)
             {
-                if (SortedDataForward[newSelectedItem].IsEmpty)
+                if (SortedDataForward[selectedPair].IsEmpty)
                 {
-                    if (SortedDataBack[newSelectedItem].Wavelength == UnsortedData[UnsortedSelected].Wavelength)
+                    if (SortedDataBack[selectedPair].Wavelength == UnsortedData[UnsortedSelected].Wavelength)
                     {
-                        SortedDataForward.RemoveAt(newSelectedItem);
+                        SortedDataForward.RemoveAt(selectedPair);
                         // Remove and then insert replaces the slot in place, which keeps the pair
                         // index unchanged in both lists.
-                        SortedDataForward.Insert(newSelectedItem, UnsortedData[UnsortedSelected]);
+                        SortedDataForward.Insert(selectedPair, UnsortedData[UnsortedSelected]);
                         UnsortedData.RemoveAt(UnsortedSelected);
                     }
                     else
@@ -444,23 +444,23 @@ public class MainWindowViewModel : ViewModelBase
     {
         if (UnsortedSelected > -1) 
         {
-            int newSelectedItem = -1;
+            int selectedPair = -1;
             if (ForwardSelected > -1)
             {
-                newSelectedItem = ForwardSelected;
+                selectedPair = ForwardSelected;
             }
             if (BackSelected > -1)
             {
-                newSelectedItem = BackSelected;
+                selectedPair = BackSelected;
             }
-            if (newSelectedItem > -1)
+            if (selectedPair > -1)
             {
-                if (SortedDataBack[newSelectedItem].IsEmpty)
+                if (SortedDataBack[selectedPair].IsEmpty)
                 {
-                    if (SortedDataForward[newSelectedItem].Wavelength == UnsortedData[UnsortedSelected].Wavelength)
+                    if (SortedDataForward[selectedPair].Wavelength == UnsortedData[UnsortedSelected].Wavelength)
                     {
-                        SortedDataBack.RemoveAt(newSelectedItem);
-                        SortedDataBack.Insert(newSelectedItem, UnsortedData[UnsortedSelected]);
+                        SortedDataBack.RemoveAt(selectedPair);
+                        SortedDataBack.Insert(selectedPair, UnsortedData[UnsortedSelected]);
                         UnsortedData.RemoveAt(UnsortedSelected);
                     }
                     else
@@ -640,8 +640,8 @@ public class MainWindowViewModel : ViewModelBase
             if (file is not null) 
             {
                 using var stream = await file.OpenWriteAsync();
-                XmlSerializer s = new XmlSerializer(typeof(MeasurementDataAggregate));
-                s.Serialize(stream, toSave);
+                XmlSerializer serializer = new XmlSerializer(typeof(MeasurementDataAggregate));
+                serializer.Serialize(stream, toSave);
             }
         }
     }
@@ -664,8 +664,8 @@ public class MainWindowViewModel : ViewModelBase
             if (file.Count > 0) 
             {
                 using var stream = await file[0].OpenReadAsync();
-                XmlSerializer s = new XmlSerializer(typeof(MeasurementDataAggregate));
-                MeasurementDataAggregate? fromFile = (MeasurementDataAggregate?)s.Deserialize(stream);
+                XmlSerializer serializer = new XmlSerializer(typeof(MeasurementDataAggregate));
+                MeasurementDataAggregate? fromFile = (MeasurementDataAggregate?)serializer.Deserialize(stream);
                 // The forward and back lists are loaded exactly as they were saved; their lengths
                 // are not checked against each other, so the pair alignment depends on the file.
                 if (fromFile != null) 
@@ -841,7 +841,7 @@ public class MainWindowViewModel : ViewModelBase
             
             Thread t = new Thread(() =>
             {
-                ObservableCollection<Measurement> list = new ObservableCollection<Measurement>();
+                ObservableCollection<Measurement> measurements = new ObservableCollection<Measurement>();
                 var rawData = new List<String>();
                 bool fetching = true;
                 while (fetching)
@@ -857,20 +857,20 @@ public class MainWindowViewModel : ViewModelBase
                         sp.Close();
                     }
                 }
-                foreach (var l in rawData)
+                foreach (var line in rawData)
                 {
-                    if (l != null && !l.Equals(""))
+                    if (line != null && !line.Equals(""))
                     {
                         // Fields may be separated by tabs or spaces. Lines with fewer than four
                         // fields, or whose fields do not parse, are skipped. Fields 0 to 2 are
                         // cable, fiber and wavelength. The value is the last field, or the one
                         // before it when IsOldDeviceChecked is set.
-                        string[] split = l.Split(new char[] { '\t', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] split = line.Split(new char[] { '\t', ' ' }, StringSplitOptions.RemoveEmptyEntries);
                         if (split.Length >= 4)
                         {
                             try
                             {
-                                list.Add(new Measurement
+                                measurements.Add(new Measurement
                                 {
                                     Cable = Int32.Parse(split[0], System.Globalization.NumberStyles.Any),
                                     Fiber = Int32.Parse(split[1], System.Globalization.NumberStyles.Any),
@@ -885,7 +885,7 @@ public class MainWindowViewModel : ViewModelBase
                         }
                     }
                 }
-                FetchData_Callback(list);
+                FetchData_Callback(measurements);
             });
             t.Start();
         }
@@ -898,13 +898,13 @@ public class MainWindowViewModel : ViewModelBase
     /// </summary>
     private double ConvertPMFloatFormat(String v)
     {
-        string[] temp = v.Split('.');
-        var negative = temp[0].StartsWith("-");
+        string[] parts = v.Split('.');
+        var negative = parts[0].StartsWith("-");
         if(negative)
         {
-            temp[0] = temp[0].Remove(0, 1);
+            parts[0] = parts[0].Remove(0, 1);
         }
-        return (negative? -1:1)*(double.Parse(temp[0]) + double.Parse(temp[1]) / 100);
+        return (negative? -1:1)*(double.Parse(parts[0]) + double.Parse(parts[1]) / 100);
     }
 
     /// <summary>
